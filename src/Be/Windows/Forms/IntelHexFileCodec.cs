@@ -2,6 +2,7 @@ using Be.Windows.Forms;
 using System;
 using System.Windows.Forms;
 using System.IO;
+using System.Text;
 
 namespace Be.Windows.Forms
 {
@@ -91,10 +92,10 @@ namespace Be.Windows.Forms
                         MessageBox.Show(errMsg);
                         return false;
                     }
-                    // This skips 11 header and checksum characters plus 2 per data byte. The
-                    // shared Index += 1 then moves past one more character, so the next ':' is
-                    // found by scanning forward.
-                    Index = Index + length * 2 + 12;
+                    // This skips 11 header and checksum characters plus 2 per data byte, onto the
+                    // line end. The shared Index += 1 steps past it, so the next ':' is found by
+                    // scanning forward whether lines end in LF or CRLF.
+                    Index = Index + length * 2 + 11;
                     lineNumber += 1;
                 }
                 else if (fileAsString[Index] == ':' && fileAsString[Index + 7] == '0' && fileAsString[Index + 8] == '2')
@@ -105,15 +106,15 @@ namespace Be.Windows.Forms
                     chars = fileAsString.Substring(Index + 9, 4);
                     // This record's value shifted left by 4 is added to the current base.
                     extendedLinearAddress += System.Convert.ToInt32(chars, 16) << 4;
-                    // This sums length + 4 bytes starting at the length field's offset 3, so the
-                    // length, address and type bytes are counted here rather than one by one.
-                    for (passedBytes = 0; passedBytes <= length + 3; passedBytes++)
+                    // This sums length + 3 bytes starting at offset 3, so the address, type and
+                    // data bytes are counted here rather than one by one.
+                    for (passedBytes = 0; passedBytes <= length + 2; passedBytes++)
                     {
                         chars = fileAsString.Substring(Index + passedBytes * 2 + 3, 2);
                         data = System.Convert.ToByte(chars, 16);
                         checksum += data;
                     }
-                    chars = fileAsString.Substring(Index + passedBytes * 2 + 9, 2);
+                    chars = fileAsString.Substring(Index + passedBytes * 2 + 3, 2);
                     data = System.Convert.ToByte(chars, 16);
                     if ((byte)(checksum + data) != 0)
                     {
@@ -121,7 +122,7 @@ namespace Be.Windows.Forms
                         MessageBox.Show(errMsg);
                         return false;
                     }
-                    Index = Index + length * 2 + 12;
+                    Index = Index + length * 2 + 11;
                     lineNumber += 1;
                 }
                 else if (fileAsString[Index] == ':' && fileAsString[Index + 7] == '0' && fileAsString[Index + 8] == '4')
@@ -134,13 +135,13 @@ namespace Be.Windows.Forms
                     // The upper 16 bits of the base are replaced outright. For example, 0x0800
                     // becomes 0x08000000.
                     extendedLinearAddress = extendedLinearAddress << 16;
-                    for (passedBytes = 0; passedBytes <= length + 3; passedBytes++)
+                    for (passedBytes = 0; passedBytes <= length + 2; passedBytes++)
                     {
                         chars = fileAsString.Substring(Index + passedBytes * 2 + 3, 2);
                         data = System.Convert.ToByte(chars, 16);
                         checksum += data;
                     }
-                    chars = fileAsString.Substring(Index + passedBytes * 2 + 9, 2);
+                    chars = fileAsString.Substring(Index + passedBytes * 2 + 3, 2);
                     data = System.Convert.ToByte(chars, 16);
                     if ((byte)(checksum + data) != 0)
                     {
@@ -148,7 +149,7 @@ namespace Be.Windows.Forms
                         MessageBox.Show(errMsg);
                         return false;
                     }
-                    Index = Index + length * 2 + 12;
+                    Index = Index + length * 2 + 11;
                     lineNumber += 1;
                 }
                 Index += 1;
@@ -159,8 +160,48 @@ namespace Be.Windows.Forms
 
         }
 
-        public bool IntelHexFileEncode(string fileAsString, ref byte[] _fileHexData, int memStartaddr, int memEndAddr)
+        /// <summary>
+        /// Writes the first clsCommon.Flash_File_Size bytes of the buffer into fileAsString as
+        /// Intel HEX, with offset 0 standing for memStartaddr. Returns false after showing a
+        /// message box on the first address out of range.
+        /// </summary>
+        public bool IntelHexFileEncode(ref string fileAsString, ref byte[] _fileHexData, int memStartaddr, int memEndAddr)
         {
+            StringBuilder text = new StringBuilder();
+            int Index = 0, currentAddress, upperAddress = -1, length;
+            byte checksum;
+
+            while (Index < clsCommon.Flash_File_Size)
+            {
+                currentAddress = memStartaddr + Index;
+                // A type 04 record sets the upper 16 bits before the first data record and
+                // wherever they change.
+                if ((currentAddress >> 16) != upperAddress)
+                {
+                    upperAddress = currentAddress >> 16;
+                    checksum = (byte)(6 + (upperAddress >> 8) + upperAddress);
+                    text.Append(":02000004" + upperAddress.ToString("X4") + ((byte)(0x100 - checksum)).ToString("X2") + "\r\n");
+                }
+                // A data record holds at most 16 bytes and does not cross a 64 KiB boundary.
+                length = Math.Min(16, Math.Min(clsCommon.Flash_File_Size - Index, 0x10000 - (currentAddress & 0xFFFF)));
+                text.Append(":" + length.ToString("X2") + (currentAddress & 0xFFFF).ToString("X4") + "00");
+                checksum = (byte)(length + (currentAddress >> 8) + currentAddress);
+                for (; length > 0; length--, Index++)
+                {
+                    if (memStartaddr + Index >= memEndAddr || Index >= _fileHexData.Length)
+                    {
+                        string errMsg = "Address 0x" + (memStartaddr + Index).ToString("X") + " is out of range..";
+                        MessageBox.Show(errMsg, "Error in File");
+                        return false;
+                    }
+                    checksum += _fileHexData[Index];
+                    text.Append(_fileHexData[Index].ToString("X2"));
+                }
+                text.Append(((byte)(0x100 - checksum)).ToString("X2") + "\r\n");
+            }
+
+            text.Append(":00000001FF\r\n");
+            fileAsString = text.ToString();
             return (true);
         }
     }

@@ -88,9 +88,9 @@ namespace Be.Windows.Forms
                         MessageBox.Show(errMsg);
                         return false;
                     }
-                    // This skips 4 header characters plus 2 per counted byte. The shared Index +=
-                    // 1 then steps over one more character.
-                    Index = Index + length * 2 + 5;
+                    // This skips 4 header characters plus 2 per counted byte, onto the line end.
+                    // The shared Index += 1 steps past it.
+                    Index = Index + length * 2 + 4;
                     lineNumber = lineNumber + 1;
                 }
                 else if ((fileAsString[Index] == 'S') && (fileAsString[Index + 1] == '2'))
@@ -143,7 +143,7 @@ namespace Be.Windows.Forms
                         MessageBox.Show(errMsg);
                         return false;
                     }
-                    Index = Index + length * 2 + 5;
+                    Index = Index + length * 2 + 4;
                     lineNumber = lineNumber + 1;
                 }
                 else if ((fileAsString[Index] == 'S') && (fileAsString[Index + 1] == '3'))
@@ -199,7 +199,7 @@ namespace Be.Windows.Forms
                         MessageBox.Show(errMsg);
                         return false;
                     }
-                    Index = Index + length * 2 + 5;
+                    Index = Index + length * 2 + 4;
                     lineNumber = lineNumber + 1;
                 }
                 Index += 1;
