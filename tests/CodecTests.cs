@@ -43,10 +43,10 @@ namespace HexCodecs.Tests
             Assert.True(intel.IntelHexFileDecode(":020000040000FA\n:02011000AABB88\n:00000001FF\n", ref buffer, 0, 0x200));
             Assert.Equal(new byte[] { 0xAA, 0xBB }, buffer.Skip(0x110).Take(2));
 
-            // 04 sets the base to 0x10000, 02 then adds 0x10 * 16.
+            // A second 02 record replaces the base 0x100 with 0x200.
             buffer = new byte[0x200];
-            Assert.True(intel.IntelHexFileDecode(":020000040001F9\r\n:020000020010EC\r\n:02001000AABB89\r\n", ref buffer, 0x10000, 0x10200));
-            Assert.Equal(new byte[] { 0xAA, 0xBB }, buffer.Skip(0x110).Take(2));
+            Assert.True(intel.IntelHexFileDecode(":020000020010EC\r\n:020000020020DC\r\n:02001000AABB89\r\n", ref buffer, 0x200, 0x400));
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, buffer.Skip(0x10).Take(2));
         }
 
         [Fact]

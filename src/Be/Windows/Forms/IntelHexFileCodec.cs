@@ -104,8 +104,8 @@ namespace Be.Windows.Forms
                     length = System.Convert.ToByte(chars, 16);
                     checksum = length;
                     chars = fileAsString.Substring(Index + 9, 4);
-                    // This record's value shifted left by 4 is added to the current base.
-                    extendedLinearAddress += System.Convert.ToInt32(chars, 16) << 4;
+                    // This record's value shifted left by 4 replaces the current base.
+                    extendedLinearAddress = System.Convert.ToInt32(chars, 16) << 4;
                     // This sums length + 3 bytes starting at offset 3, so the address, type and
                     // data bytes are counted here rather than one by one.
                     for (passedBytes = 0; passedBytes <= length + 2; passedBytes++)

@@ -48,9 +48,7 @@ namespace Be.Windows.Forms
                     startingAddress = System.Convert.ToInt32(chars, 16);
                     if (startingAddress < memStartaddr || startingAddress >= memEndAddr)
                     {
-                        // The message reports the buffer length in hex, not the rejected record
-                        // address.
-                        errMsg = "Address 0x" + _fileHexData.Length.ToString("X") + " is out of range..";
+                        errMsg = "Address 0x" + chars + " is out of range..";
                         MessageBox.Show(errMsg, "Error in File");
                         return false;
                     }
@@ -113,7 +111,7 @@ namespace Be.Windows.Forms
                     startingAddress = System.Convert.ToInt32(chars, 16);
                     if (startingAddress < memStartaddr || startingAddress >= memEndAddr)
                     {
-                        var errMsg = "Address 0x" + _fileHexData.Length.ToString("X") + " is out of range..";
+                        var errMsg = "Address 0x" + chars + " is out of range..";
                         MessageBox.Show(errMsg, "Error in File");
                         return false;
                     }
@@ -169,7 +167,7 @@ namespace Be.Windows.Forms
                     startingAddress = System.Convert.ToInt32(chars, 16);
                     if (startingAddress < memStartaddr || startingAddress >= memEndAddr)
                     {
-                        var errMsg = "Address 0x" + _fileHexData.Length.ToString("X") + " is out of range..";
+                        var errMsg = "Address 0x" + chars + " is out of range..";
                         MessageBox.Show(errMsg, "Error in File");
                         return false;
                     }
