@@ -42,11 +42,9 @@ namespace Be.Windows.Forms
                     length = System.Convert.ToByte(chars, 16);
                     checksum = length;
                     chars = fileAsString.Substring(Index + 3, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 5, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     // The four address characters are taken again as one 16-bit value. Their two
                     // bytes have already been added to the checksum above.
                     chars = fileAsString.Substring(Index + 3, 4);

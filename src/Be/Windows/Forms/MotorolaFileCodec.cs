@@ -39,11 +39,9 @@ namespace Be.Windows.Forms
                     length = System.Convert.ToByte(chars, 16);
                     checksum = length;
                     chars = fileAsString.Substring(Index + 4, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 6, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 4, 4);
                     startingAddress = System.Convert.ToInt32(chars, 16);
                     if (startingAddress < memStartaddr || startingAddress >= memEndAddr)
@@ -97,14 +95,11 @@ namespace Be.Windows.Forms
                     length = System.Convert.ToByte(chars, 16);
                     checksum = length;
                     chars = fileAsString.Substring(Index + 4, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 6, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 8, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     // An S2 address is 24 bits, taken from 6 characters. Its three bytes were
                     // already added to the checksum one by one above.
                     chars = fileAsString.Substring(Index + 4, 6);
@@ -150,17 +145,13 @@ namespace Be.Windows.Forms
                     length = System.Convert.ToByte(chars, 16);
                     checksum = length;
                     chars = fileAsString.Substring(Index + 4, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 6, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 8, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     chars = fileAsString.Substring(Index + 10, 2);
-                    passedBytes = System.Convert.ToByte(chars, 16);
-                    checksum += passedBytes;
+                    checksum += System.Convert.ToByte(chars, 16);
                     // An S3 address is 32 bits. Convert.ToInt32 with base 16 reads a value of
                     // 0x80000000 or more as negative, which then fails the range check below.
                     chars = fileAsString.Substring(Index + 4, 8);
