@@ -40,8 +40,7 @@ namespace Be.Windows.Forms
 
         bool IsIncluded(Selection selection)
         {
-            bool startPosBelongs = IsSelected(selection.StartPos);
-            return startPosBelongs;
+            return IsSelected(selection.StartPos);
         }
 
         public bool IsSelected(long bytePos)

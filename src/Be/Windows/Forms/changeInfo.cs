@@ -14,8 +14,8 @@ namespace Be.Windows.Forms
 		/// <summary>
 		/// Adds the offset to pos; a negative value moves the start back.
 		/// </summary>
-		public void ShiftPos (int pos){
-			this.pos += pos;
+		public void ShiftPos (int offset){
+			this.pos += offset;
 		}
 	}
 }
